@@ -49,11 +49,13 @@ public class JobTests {
 
     [Fact]
     public void LogoClipEndLoadsGameScene() {
+        PlayerPrefs.SetInt("hasPlayedBefore", 1);
         Game.Start("LogoScene");
         Assert.Contains("clip LogoAnimation", Game.Run("frames 1"));
         Game.Run("frames 101");
         Assert.Null(GameObject.Find("Logo"));
-        Assert.NotNull(GameObject.Find("Player"));
+        Game.Run("press Play");
+        Assert.False(Find<PlayerScript>("Player").manual);
     }
 
     [Fact]
