@@ -132,20 +132,19 @@ public class JobTests {
         });
         GameObject cube = Tagged("MagnetCubeTag").Single();
         Assert.DoesNotContain(Tagged("ObstacleTag").Concat(Tagged("GoldenCubeTag")), o => Overlap(o, cube));
-        for (int i = 0; i < 40; i++) {
-            level1.initLevel();
-            Engine.Frame();
-            Assert.False(level1.HasPowerUpCube());
+        void NeverGetsOne(LevelScript level) {
+            for (int i = 0; i < 40; i++) {
+                level.initLevel();
+                Engine.Frame();
+                Assert.False(level.HasPowerUpCube());
+            }
         }
+        NeverGetsOne(level1);
         cube.transform.position = player.transform.position;
         string screen = Game.Run("frames 1");
         Assert.Contains("clip Magnet2", screen);
         Assert.Contains("sound powerUpSound", screen);
-        for (int i = 0; i < 40; i++) {
-            level2.initLevel();
-            Engine.Frame();
-            Assert.False(level2.HasPowerUpCube());
-        }
+        NeverGetsOne(level2);
         GameObject golden = Tagged("GoldenCubeTag")[0];
         golden.transform.position = player.transform.position + new Vector3(4, 3);
         Game.Run("frames 50");
