@@ -18,7 +18,7 @@ public class ButtonAnimation : MonoBehaviour, IPointerDownHandler, IPointerUpHan
     }
 
     public void OnPointerDown(PointerEventData eventData) {
-        if (!this.canvasAnimation.isPlaying) {
+        if (!this.canvasAnimation.isPlaying && !this.clicked) {
             this.rect.anchoredPosition = new Vector2(this.rect.anchoredPosition.x, this.rect.anchoredPosition.y - 7);
             this.clicked = true;
         }

@@ -151,9 +151,10 @@ public class PlayerScript : MonoBehaviour {
                     break;
                 }
             }
-            // Steps one more column away from the gap found on each side. Ties go right.
+            // Steps one more column away from the gap found on each side, the right one no further
+            // than the last column that paths can check. Ties go right.
             aux1--;
-            aux2++;
+            aux2 = Mathf.Min(aux2 + 1, this.paths.Length - 2);
             if (stanga) {
                 if (dreapta) {
                     if (this.cubeTargetX - aux1 < aux2 - this.cubeTargetX) {

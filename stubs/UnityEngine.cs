@@ -210,6 +210,7 @@ namespace UnityEngine {
     }
 
     public static class Mathf {
+        public static int Min(int a, int b) => System.Math.Min(a, b);
         public static float Clamp(float value, float min, float max) => System.Math.Clamp(value, min, max);
         public static float Abs(float f) => System.Math.Abs(f);
         public static float Sqrt(float f) => System.MathF.Sqrt(f);

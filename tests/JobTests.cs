@@ -313,12 +313,15 @@ public class JobTests {
     }
 
     [Theory]
-    [InlineData(6, 3)]
-    [InlineData(4, 7)]
-    public void AutoSteerTakesTheNearestFreeColumns(int obstacleX, int targetX) {
+    [InlineData(3, 6)]
+    [InlineData(7, 4)]
+    [InlineData(10, 1, 3, 5, 7, 9)]
+    public void AutoSteerTakesTheNearestFreeColumns(int targetX, params int[] obstacleXs) {
         PlayerScript player = Load();
-        Tagged("ObstacleTag")[0].transform.position = new Vector3(obstacleX, player.transform.position.y + 3.5f);
-        Game.Run("frames 40");
+        foreach (int x in obstacleXs) {
+            GameObject.Instantiate(Tagged("ObstacleTag")[0]).transform.position = new Vector3(x, player.transform.position.y + 3.5f);
+        }
+        Game.Run("frames 60");
         Assert.Equal(targetX, player.transform.position.x, 0.1);
     }
 
