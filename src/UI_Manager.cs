@@ -221,7 +221,7 @@ public class UI_Manager : MonoBehaviour {
 	}
 
 	public void RateButtonPressed(){
-		Application.OpenURL ("market://details?id=" + "com.example.cube");
+		Application.OpenURL ("market://details?id=com.example.cube");
 	}
 
 
