@@ -14,7 +14,7 @@ public class MainCameraScript : MonoBehaviour {
         this.playerScript = GameObject.Find("Player").GetComponent<PlayerScript>();
         // Fixes the view width for any aspect ratio. At 16:9 the size is 10.69, so the height is
         // 21.39 and the width is about 12.03.
-        Camera.main.orthographicSize = ((float) Screen.height / (float) Screen.width) * 6.015f;
+        Camera.main.orthographicSize = ((float) Screen.height / Screen.width) * 6.015f;
         // Puts the player 1 unit above the bottom edge of the view.
         this.transform.position = new Vector3(this.transform.position.x, this.playerScript.gameObject.transform.position.y - 1 + Camera.main.orthographicSize, this.transform.position.z);
     }
