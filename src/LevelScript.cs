@@ -49,11 +49,9 @@ public class LevelScript : MonoBehaviour {
         this.obstaclesLayer.transform.SetParent(this.transform);
         this.obstaclesLayer.transform.localPosition = Vector3.zero;
         if (this.playerScript.manual) {
-            int i;
-
             // Only the cubes from the last fill are destroyed. numberOfGoldenCubes still holds
             // their count.
-            for (i = 0; i < this.numberOfGoldenCubes; i++) {
+            for (int i = 0; i < this.numberOfGoldenCubes; i++) {
                 Destroy(this.goldenCubes[i]);
             }
             if (this.powerUpCube != null) {
