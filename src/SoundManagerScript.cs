@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.Advertisements;
-
 
 public class SoundManagerScript : MonoBehaviour {
 
