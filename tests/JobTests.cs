@@ -8,7 +8,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job of shared/jobs.md, on the example's scenes, then the rules that the jobs rest on.
+/// One test for each thing the game does, on the example's scenes, then the rules those rest on.
 /// </summary>
 public class JobTests {
 
